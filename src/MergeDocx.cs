@@ -214,9 +214,8 @@ namespace TestSpireDoc
                             Type = BreakValues.Page
                         })));
 
-                        // Here the altChunk is wrapped in a paragraph and run rather than placed
-                        // directly under the body as in the first two variants.
-                        body.Append(new Paragraph(new Run(altChunk)));
+                        // An altChunk is block-level, so it goes straight under the body.
+                        body.Append(altChunk);
                     }
                     finally
                     {
@@ -287,9 +286,8 @@ namespace TestSpireDoc
                         var relId = mainPart.GetIdOfPart(altPart);
                         var altChunk = new AltChunk { Id = relId };
 
-                        // The altChunk is wrapped in a paragraph and run rather than appended
-                        // straight to the body.
-                        body.Append(new Paragraph(new Run(altChunk)));
+                        // An altChunk is block-level, so it goes straight under the body.
+                        body.Append(altChunk);
                     }
                     finally
                     {
@@ -415,9 +413,8 @@ namespace TestSpireDoc
                         var relId = mainPart.GetIdOfPart(altPart);
                         var altChunk = new AltChunk { Id = relId };
 
-                        // The altChunk is wrapped in a paragraph and run rather than appended
-                        // straight to the body.
-                        body.Append(new Paragraph(new Run(altChunk)));
+                        // An altChunk is block-level, so it goes straight under the body.
+                        body.Append(altChunk);
                     }
                     finally
                     {
