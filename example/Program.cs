@@ -8,25 +8,25 @@ namespace TestSpireDoc
     {
         public static int Main(string[] args)
         {
-            var variant = args.Length > 0 ? args[0] : "";
-            if (args.Length < 3 || !new[] { "V1", "V2", "V3", "V7", "V9", "V10" }.Contains(variant))
+            // The switch is the one list of variants; any other name gets the usage line.
+            Action<string[], string> merge = (args.Length < 3 ? "" : args[0]) switch
+            {
+                "V1" => MergeDocx.MergeDocsEmbeddedV1,
+                "V2" => MergeDocx.MergeDocsEmbeddedV2,
+                "V3" => MergeDocx.MergeDocsEmbeddedV3,
+                "V7" => (inputs, output) => MergeDocx.MergeDocsEmbeddedV7(inputs.ToList(), output),
+                "V9" => (inputs, output) => MergeDocx.MergeDocsEmbeddedV9(inputs.ToList(), output),
+                "V10" => (inputs, output) => MergeDocx.MergeDocsEmbeddedV10(inputs.ToList(), output),
+                _ => null,
+            };
+            if (merge == null)
             {
                 Console.Error.WriteLine("usage: dotnet run --project example -- <V1|V2|V3|V7|V9|V10> <output.docx> <input.docx>...");
                 return 1;
             }
 
             var output = args[1];
-            var inputs = args.Skip(2).ToArray();
-            switch (variant)
-            {
-                case "V1": MergeDocx.MergeDocsEmbeddedV1(inputs, output); break;
-                case "V2": MergeDocx.MergeDocsEmbeddedV2(inputs, output); break;
-                case "V3": MergeDocx.MergeDocsEmbeddedV3(inputs, output); break;
-                case "V7": MergeDocx.MergeDocsEmbeddedV7(inputs.ToList(), output); break;
-                case "V9": MergeDocx.MergeDocsEmbeddedV9(inputs.ToList(), output); break;
-                case "V10": MergeDocx.MergeDocsEmbeddedV10(inputs.ToList(), output); break;
-            }
-
+            merge(args.Skip(2).ToArray(), output);
             Console.WriteLine(File.Exists(output) ? $"Wrote {output}" : "No output was written.");
             return 0;
         }

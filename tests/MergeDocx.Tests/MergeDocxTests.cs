@@ -121,7 +121,7 @@ namespace TestSpireDoc
             using (var doc = WordprocessingDocument.Open(Out, false))
             {
                 var main = doc.MainDocumentPart;
-                var bodies = new List<Body> { main.Document.Body };
+                var bodies = new List<Body> { (Body)main.Document.Body.CloneNode(true) };
                 foreach (var chunk in main.Document.Body.Descendants<AltChunk>())
                 {
                     Assert.Same(main.Document.Body, chunk.Parent);
@@ -134,7 +134,6 @@ namespace TestSpireDoc
                 Assert.Equal(pageBreaks ? expected.Length - 1 : 0, main.Document.Body.Descendants<Break>().Count());
                 Assert.Equal(expected, bodies.Select(b =>
                     string.Join("|", b.Elements<Paragraph>().Select(p => p.InnerText).Where(t => t != ""))));
-                bodies[0] = (Body)bodies[0].CloneNode(true);
                 return bodies;
             }
         }
