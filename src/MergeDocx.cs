@@ -105,7 +105,7 @@ namespace TestSpireDoc
                     int currentPlot = i + 1; // Plot2, Plot3, ...
 
                     // 2a) Copy the current file to a temp location
-                    string tempFile = Path.GetTempFileName() + ".docx";
+                    string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
                     try
                     {
                         File.Copy(docxFiles[i], tempFile, true);
@@ -190,7 +190,7 @@ namespace TestSpireDoc
                 for (int i = 1; i < docxFiles.Count; i++)
                 {
                     // 2) Copy the next .docx to a temp location
-                    string tempFile = Path.GetTempFileName() + ".docx";
+                    string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
                     try
                     {
                         File.Copy(docxFiles[i], tempFile, true);
@@ -241,7 +241,7 @@ namespace TestSpireDoc
 
             // Create the regex once, reuse for each file
             var plotRegex = new System.Text.RegularExpressions.Regex(
-                @"Plot\s*[:*]\s*\d+#",  // "Plot" + optional spaces + (':' or '*') + spaces + digits + '#'
+                @"Plot\s*[:*]?\s*\d+#",  // "Plot" + optional spaces + optional ':' or '*' + spaces + digits + '#'
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase
             );
 
@@ -261,7 +261,7 @@ namespace TestSpireDoc
                     // The base document is Plot:1#, so index i gets i + 1, for example the third
                     // file (i = 2) becomes Plot:3#.
                     int plotIndex = i + 1;
-                    string tempFile = Path.GetTempFileName() + ".docx";
+                    string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
 
                     try
                     {
@@ -366,9 +366,9 @@ namespace TestSpireDoc
             if (docxFiles == null || docxFiles.Count == 0)
                 return;
 
-            // Regex that matches "Plot X#" with optional spaces and a colon or asterisk
+            // Regex that matches "Plot X#" with optional spaces and an optional colon or asterisk
             var plotRegex = new System.Text.RegularExpressions.Regex(
-                @"Plot\s*[:*]\s*\d+#",
+                @"Plot\s*[:*]?\s*\d+#",
                 System.Text.RegularExpressions.RegexOptions.IgnoreCase
             );
 
@@ -388,7 +388,7 @@ namespace TestSpireDoc
                     // The base document is Plot:1#, so index i gets i + 1, for example the third
                     // file (i = 2) becomes Plot:3#.
                     int plotIndex = i + 1;
-                    string tempFile = Path.GetTempFileName() + ".docx";
+                    string tempFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx");
 
                     try
                     {
